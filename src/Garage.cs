@@ -44,12 +44,21 @@ public class Garage : MonoBehaviour
 	}
 
 
+    /// <summary>
+    /// Writes each car's model under the key that UpdateInfo reads for its carID.
+    /// </summary>
     public static void Store(Garage garage)
     {
+        foreach (GMACar car in garage.cars)
+        {
+            PlayerPrefs.SetString("PlayerCar" + (car.carID - 1), car.model);
+        }
     }
     
     public static Garage Restore()
     {
-        return null;
+        Garage garage = new GameObject("Garage").AddComponent<Garage>();
+        garage.UpdateInfo();
+        return garage;
     }
 }

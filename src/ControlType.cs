@@ -1,0 +1,6 @@
+public enum ControlType
+{
+	Buttons = 0,
+	Accelerometer = 1,
+	SteeringWheel = 2
+}
