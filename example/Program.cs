@@ -102,6 +102,7 @@ public static class Program
 
 	public static void Main(string[] args)
 	{
+		System.DateTime started = System.DateTime.UtcNow;
 		foreach(string arg in args)
 		{
 			string[] pair = arg.Split('=', 2);
@@ -124,7 +125,8 @@ public static class Program
 				Debug.Log("Money " + PlayerPrefs.GetInt("playerMoney") + ", XP " + Player.Instance().GetXP() + ", level " + Player.Instance().level + ", reputation " + Player.Instance().reputation);
 				GMACar car = CarManager.Instance().GetCar(PlayerPrefs.GetString("selectedCarModel"));
 				string file = System.IO.Path.Combine(Application.persistentDataPath, "carWithID" + car.carID + ".car");
-				Debug.Log("Car file " + file + (System.IO.File.Exists(file) ? " stored" : " not stored"));
+				bool stored = System.IO.File.Exists(file) && System.IO.File.GetLastWriteTimeUtc(file) >= started;
+				Debug.Log("Car file " + file + (stored ? " stored" : " not stored"));
 				return;
 			}
 			Drive();

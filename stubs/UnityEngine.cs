@@ -178,7 +178,7 @@ namespace UnityEngine
 			deltaTime = length * timeScale;
 			time += deltaTime;
 			MonoBehaviour[] behaviours = Object.FindObjectsOfType<MonoBehaviour>();
-			foreach (MonoBehaviour b in behaviours.Where(b => !b.started))
+			foreach (MonoBehaviour b in behaviours.Where(b => !b.started && Alive(b)))
 			{
 				b.started = true;
 				Object.Call(b, "Start");
