@@ -117,7 +117,7 @@ namespace UnityEngine
 		public Transform transform => gameObject.transform;
 		public override string name { get => gameObject.name; set => gameObject.name = value; }
 		public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
-		public T GetComponentInChildren<T>() where T : Component => gameObject.GetComponent<T>();
+		public T GetComponentInChildren<T>() where T : Component => gameObject.GetComponentInChildren<T>();
 	}
 
 	public class MonoBehaviour : Component

@@ -21,8 +21,8 @@ public class GameTests
 
 	static void Prefs(params string[] prefs)
 	{
-		foreach (string pref in prefs)
-			PlayerPrefs.SetString(pref.Split('=')[0], pref.Split('=')[1]);
+		foreach (string[] pair in prefs.Select(pref => pref.Split('=', 2)))
+			PlayerPrefs.SetString(pair[0], pair[1]);
 	}
 
 	static GameController NewRace(params string[] prefs)
