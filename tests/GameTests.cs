@@ -151,7 +151,8 @@ public class GameTests
 		leader.lap = 2;
 		Driver(game).lap = 1;
 		var waypoints = Object.FindObjectOfType<RCCAIWaypointsContainer>().waypoints;
-		game.playerCar.GetComponent<Rigidbody>().velocity = (waypoints[0].position - waypoints[1].position) * 10;
+		Vector3 ahead = (waypoints[1].position - waypoints[0].position).normalized + (waypoints[0].position - waypoints.Last().position).normalized;
+		game.playerCar.GetComponent<Rigidbody>().velocity = ahead * -10;
 		Play(1);
 
 		Assert.Equal(1, leader.place);
