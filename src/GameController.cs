@@ -556,7 +556,7 @@ public class GameController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Runs until gameEnd. It tracks each driver's nearest waypoint, counts wraparound laps, flags
+	/// Runs until gameEnd. It tracks each driver's nearest waypoint, flags
 	/// wrong-way driving for the player and ranks places about every 0.1 s.
 	/// </summary>
 	public IEnumerator CheckDirection()
@@ -621,11 +621,6 @@ public class GameController : MonoBehaviour
 				Vector3 dir2 = waypoints[index1].position - waypoints[index0].position;
 				Vector3 dir3 = drPos - waypoints[index1].position;
 
-				// Passing from the last waypoint to waypoint 0 adds a lap.
-				if(startIndex == waypoints.Count-1 && drivers[d].currentWayPoint == 0)
-				{
-					drivers[d].lap++;
-				}
                 driversProgres.Add(new Pair(d, drivers[d].progress));
                 if (!drivers[d].npc)
 				{

@@ -166,7 +166,7 @@ public class GameTests
 	{
 		GameController game = NewRace("selectedCarModel=Coupe", "proLeague=1");
 		GMADriver driver = Driver(game);
-		Vector3 start = Object.FindObjectOfType<RCCAIWaypointsContainer>().waypoints[0].position;
+		var waypoints = Object.FindObjectOfType<RCCAIWaypointsContainer>().waypoints;
 		EventManager.Instance().TriggerEvent("OnFinishCrossed", driver);
 		Assert.Equal("Lap 1/3", game.lblLaps.text);
 
@@ -174,9 +174,11 @@ public class GameTests
 		{
 			Assert.NotNull(game.carCamera.playerCar);
 			driver.checkpoint = 950;
-			game.playerCar.transform.position = start;
-			Time.PlayFrame(0.05f);
+			driver.currentWayPoint = waypoints.Count - 1;
+			game.playerCar.transform.position = waypoints[0].position;
+			Play(1);
 			Assert.Equal("Lap " + System.Math.Min(lap, 3) + "/3", game.lblLaps.text);
+			Assert.Equal(lap - 1, driver.lap);
 		}
 		Assert.Null(game.carCamera.playerCar);
 		Assert.NotNull(game.playerCar.GetComponent<RCCAICarController>());
