@@ -737,7 +737,7 @@ public class GameController : MonoBehaviour
 			AdsController.Instance().onVideoFinished = Restart;
 		}
 
-		Time.timeScale = 1;
+		Resume();
 		// Reloading the current scene rebuilds the race from scratch.
 		Application.LoadLevel(Application.loadedLevelName);
 	}
@@ -749,7 +749,8 @@ public class GameController : MonoBehaviour
 
 	public void OnGoHome(object data)
 	{
-		Restart();
+		Resume();
+		Application.LoadLevel("Garage");
 	}
 
 	/// <summary>

@@ -219,7 +219,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void PauseResumeAndRestartReloadTheLevelWithAnAdOnEveryFifth()
+	public void PauseResumeRestartWithAnAdOnEveryFifthAndGoHomeLoadsTheGarage()
 	{
 		GameController game = NewRace("selectedCarModel=Coupe", "restarts=3");
 		game.Pause();
@@ -232,15 +232,28 @@ public class GameTests
 		Assert.False(AudioListener.pause);
 
 		AdsController.Instance().onVideoFinished = null;
+		game.Pause();
 		EventManager.Instance().TriggerEvent("Restart");
 		Assert.Equal(4, PlayerPrefs.GetInt("restarts"));
+		Assert.Equal(1, Time.timeScale);
+		Assert.False(AudioListener.pause);
 		Assert.Null(AdsController.Instance().onVideoFinished);
 		Assert.True(game == null);
 		Assert.Equal("Race", Application.loadedLevelName);
 
-		EventManager.Instance().TriggerEvent("GoHome");
+		NewRace("selectedCarModel=Coupe");
+		EventManager.Instance().TriggerEvent("Restart");
 		Assert.Equal(5, PlayerPrefs.GetInt("restarts"));
 		Assert.NotNull(AdsController.Instance().onVideoFinished);
+
+		game = NewRace("selectedCarModel=Coupe");
+		game.Pause();
+		EventManager.Instance().TriggerEvent("GoHome");
+		Assert.Equal(5, PlayerPrefs.GetInt("restarts"));
+		Assert.Equal("Garage", Application.loadedLevelName);
+		Assert.True(game == null);
+		Assert.Equal(1, Time.timeScale);
+		Assert.False(AudioListener.pause);
 	}
 
 	[Fact]
