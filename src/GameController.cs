@@ -750,7 +750,7 @@ public class GameController : MonoBehaviour
 	public void OnGoHome(object data)
 	{
 		Resume();
-		Application.LoadLevel("Garage");
+		EndGame();
 	}
 
 	/// <summary>
