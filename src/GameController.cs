@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using System.Security.Cryptography;
-using System.Text;
 using GMATools.Common;
 using UnityEngine.UI;
 
@@ -619,7 +617,6 @@ public class GameController : MonoBehaviour
 
 				Vector3 dir1 = waypoints[index2].position - waypoints[index1].position;
 				Vector3 dir2 = waypoints[index1].position - waypoints[index0].position;
-				Vector3 dir3 = drPos - waypoints[index1].position;
 
                 driversProgres.Add(new Pair(d, drivers[d].progress));
                 if (!drivers[d].npc)
